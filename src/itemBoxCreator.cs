@@ -29,7 +29,7 @@ public class itemBoxCreator : MonoBehaviour
             // items are disabled.
             if (GameController.GameMode != GameController.GameModes.TimeTrials || GameController.Anarchy)
             {
-                if (GameController.ItemMode != GameController.ItemModes.Disabled)
+                if (GameController.ItemMode != GameController.ItemModes.None)
                 {
                     itemBoxRestoreTimer += 1f;
                     if (itemBoxRestoreTimer >= 4f)

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: does the host's part for the game and no more. It loads scene 0, runs frames at a fixed
+// step, takes keys from standard input (one command a line: a KeyCode name taps that key, "hold NAME"
+// and "release NAME" for chords, "wait SECONDS" runs that long) and after each command prints the
+// text of the labels the screen drew, "> " marking the highlighted button.
+static class Program
+{
+    static void Main()
+    {
+        Host.BuildScene = index => { if (index == 0) TitleScene.Build(); };
+        SceneManager.LoadScene(0);
+        Host.Run(0.1f);
+        Print();
+        string line;
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+                Host.Run(seconds);
+            else if ((words[0] == "hold" || words[0] == "release") && words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode chordKey))
+            {
+                Input.SetKey(chordKey, words[0] == "hold");
+                Host.Frame();
+            }
+            else if (words.Length == 1 && Enum.TryParse(words[0], true, out KeyCode key))
+            {
+                Input.SetKey(key, true);
+                Host.Run(0.06f);
+                Input.SetKey(key, false);
+                Host.Run(0.06f);
+            }
+            else { Console.WriteLine("? " + line); continue; }
+            Print();
+        }
+    }
+
+    static void Print()
+    {
+        var lines = new List<string>();
+        foreach (var (rect, text) in GUI.labels)
+        {
+            // The highlight is an empty label 15 pixels around the button drawn just before it.
+            if (text.Length == 0 && lines.Count > 0 && GUI.labels.Count > 0 && IsHighlight(rect)) lines[lines.Count - 1] = "> " + lines[lines.Count - 1];
+            else if (text.Length > 0) { lines.Add(text.Replace("\n", " / ")); last = rect; }
+        }
+        Console.WriteLine(string.Join(Environment.NewLine, lines));
+        Console.WriteLine("----");
+    }
+
+    static Rect last;
+    static bool IsHighlight(Rect r) => Math.Abs(r.x - (last.x - 15)) < 0.01f && Math.Abs(r.width - (last.width + 30)) < 0.01f
+                                    && Math.Abs(r.y - (last.y - 15)) < 0.01f;
+}

@@ -1,0 +1,147 @@
+// A plain stand-in for the Unity engine (no Unity here): no physics world. Raycasts hit nothing and
+// contacts are not detected (the host sends OnTriggerEnter, OnCollisionEnter... with SendMessage);
+// bodies keep their settings and each physics step moves a body that is not kinematic by its velocity.
+using System;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; set; }
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+    }
+
+    public static class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = default; return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => false;
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask,
+                                   QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hit = default; return false; }
+
+        internal static void Step(float dt)
+        {
+            foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
+            {
+                if (rb.isKinematic) continue;
+                rb.transform.position += rb.velocity * dt;
+                float w = rb.angularVelocity.magnitude;
+                if (w > 1e-6f) rb.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
+            }
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        Vector3 _angular;
+        public Vector3 angularVelocity { get { return _angular; } set { _angular = Vector3.ClampMagnitude(value, maxAngularVelocity); } }
+        public float mass { get; set; } = 1;
+        public Vector3 centerOfMass { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float maxAngularVelocity { get; set; } = 7;
+
+        static Vector3 Change(Vector3 f, ForceMode mode, float mass) =>
+            mode == ForceMode.Force ? f / mass * Time.fixedDeltaTime :
+            mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime :
+            mode == ForceMode.Impulse ? f / mass : f;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode, mass); }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(transform.rotation * torque, mode, mass); }
+    }
+
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
+        public PhysicMaterial() { }
+        public PhysicMaterial(string name) { this.name = name; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public PhysicMaterial sharedMaterial { get; set; }
+        PhysicMaterial instance;
+        // Reading material gives this collider its own copy, named "name (Instance)".
+        public PhysicMaterial material
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    var src = sharedMaterial ?? new PhysicMaterial("Default");
+                    instance = new PhysicMaterial(src.name + " (Instance)") { dynamicFriction = src.dynamicFriction, staticFriction = src.staticFriction, bounciness = src.bounciness };
+                }
+                return instance;
+            }
+            set { sharedMaterial = value; instance = null; }
+        }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center { get; set; }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public struct JointSpring { public float spring, damper, targetPosition; }
+    public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
+
+    // Keeps its settings; never grounded, so it turns at 0 rpm.
+    public class WheelCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float suspensionDistance { get; set; } = 0.3f;
+        public JointSpring suspensionSpring { get; set; }
+        public float mass { get; set; } = 20;
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float steerAngle { get; set; }
+        public WheelFrictionCurve sidewaysFriction { get; set; } = new WheelFrictionCurve { stiffness = 1 };
+        public WheelFrictionCurve forwardFriction { get; set; } = new WheelFrictionCurve { stiffness = 1 };
+        public bool isGrounded => false;
+        public float rpm => 0;
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.position; quat = transform.rotation; }
+    }
+
+    public struct ContactPoint
+    {
+        public ContactPoint(Vector3 point) { this.point = point; normal = Vector3.up; }
+        public Vector3 point { get; }
+        public Vector3 normal { get; }
+    }
+
+    /// <summary>What the physics engine would hand to OnCollisionEnter; the host makes it.</summary>
+    public class Collision
+    {
+        public Collision(Collider other, Vector3 impulse, params ContactPoint[] contacts)
+        {
+            collider = other; this.impulse = impulse; this.contacts = contacts;
+        }
+        public Collider collider { get; }
+        public GameObject gameObject => collider.gameObject;
+        public Transform transform => collider.transform;
+        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public Vector3 impulse { get; }
+        public ContactPoint[] contacts { get; }
+        public Vector3 relativeVelocity { get; set; }
+    }
+}
