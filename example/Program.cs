@@ -37,6 +37,8 @@ static class Program
             else { Console.WriteLine("? " + line); continue; }
             Print();
         }
+        // The engine keeps PlayerPrefs on disk when the program quits.
+        PlayerPrefs.Save();
     }
 
     static void Print()

@@ -66,6 +66,16 @@ static class TrackScene
         boxSpot.AddComponent<itemBoxCreator>().itemBoxObj = ItemBox();
     }
 
+    /// <summary>The trophy scene (2): the trophy, whose materials show the player's place.</summary>
+    public static void Trophy()
+    {
+        GameObject cup = Obj("Trophy");
+        cup.AddComponent<MeshRenderer>();
+        var t = cup.AddComponent<trophy>();
+        t.gold = Mat("gold"); t.silver = Mat("silver"); t.bronze = Mat("bronze");
+        t.happySkybox = Mat("happy sky"); t.sadSkybox = Mat("sad sky");
+    }
+
     static GameObject ItemBox()
     {
         GameObject box = Prefab("itemBox", "Item Box");
