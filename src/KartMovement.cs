@@ -786,7 +786,7 @@ public class KartMovement : MonoBehaviour
                 }
                 if (col.gameObject.GetComponent<itemHolding>().owner != gameObject)
                 {
-                    effects.CelebrateOnce(true);
+                    col.gameObject.GetComponent<itemHolding>().owner.GetComponent<KartEffects>().CelebrateOnce(true);
                 }
             }
             else

@@ -69,13 +69,21 @@ static class Game
         }
     }
 
+    public static void Hold(KeyCode key, float seconds)
+    {
+        Input.SetKey(key, true);
+        Host.Run(seconds);
+        Input.SetKey(key, false);
+    }
+
     public static string[] Labels => GUI.labels.Select(l => l.text).Where(t => t.Length > 0).ToArray();
 
     /// <summary>A race on a track scene with one human (racer 0, Keyboard 1) and seven CPUs, run to the start.</summary>
     public static GameObject Race(GameController.GameModes mode = GameController.GameModes.VSRace, float seconds = 15.1f,
-                                  GameController.LevelLengths length = GameController.LevelLengths.Short, int scene = 4)
+                                  GameController.LevelLengths length = GameController.LevelLengths.Short, int scene = 4, Action setup = null)
     {
         Start();
+        setup?.Invoke();
         GameController.GameMode = mode;
         GameController.LevelLength = length;
         GameController.MasterGC.InitializeRacers(1, mode != GameController.GameModes.TimeTrials, 1);

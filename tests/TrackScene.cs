@@ -57,9 +57,16 @@ static class TrackScene
         trackCamera.AddComponent<Camera>();
         trackCamera.AddComponent<AudioSource>();
         trackCamera.AddComponent<Animator>();
+        trackCamera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
         var tcb = trackCamera.AddComponent<TrackCameraBehavior>();
         tcb.trackMusic = Clip("track music"); tcb.beforeCountdown = Clip("before countdown"); tcb.countdown = Clip("countdown");
         tcb.raceFinishMusicWin = Clip("win music"); tcb.raceFinishMusicLoss = Clip("loss music");
+
+        Obj("Sun").AddComponent<Light>();
+        var rainbow = Obj("Rainbow").AddComponent<rainbowRoundabout>();
+        rainbow.rainbowMusic = Clip("rainbow music");
+        rainbow.Rainbowify = new GameObject[0];
+        rainbow.Hide = new GameObject[0];
 
         GameObject boxSpot = Obj("Item Box Spot");
         boxSpot.transform.position = new Vector3(50, 0, 0);
@@ -105,7 +112,7 @@ static class TrackScene
         return item;
     }
 
-    static GameObject Shell()
+    static GameObject Shell(shell.ShellTypes type)
     {
         GameObject s = Prefab("item_shellPrefab", "Items");
         s.AddComponent<Rigidbody>();
@@ -113,6 +120,8 @@ static class TrackScene
         s.AddComponent<TrailRenderer>();
         s.AddComponent<AudioSource>();
         var sh = s.AddComponent<shell>();
+        sh.type = type;
+        s.GetComponent<itemHolding>().inPlace = false;
         sh.visualShell = Obj("visualShell", s.transform);
         sh.visualShell.AddComponent<MeshRenderer>();
         sh.visualBlueShellDetail = Obj("visualBlueShellDetail", s.transform);
@@ -168,8 +177,7 @@ static class TrackScene
         rocket.AddComponent<ItemRocket>();
         GameObject bomb = Held("item_bombPrefab");
         bomb.AddComponent<bombControl>().explosionPrefab = Explosion();
-        GameObject shellPrefab = Shell();
-        items.itemPrefabs = new[] { shellPrefab, rocket, bomb, Held("item_bananaPrefab"), Held("item_strawberryPrefab"), shellPrefab,
+        items.itemPrefabs = new[] { Shell(shell.ShellTypes.Green), rocket, bomb, Held("item_bananaPrefab"), Held("item_strawberryPrefab"), Shell(shell.ShellTypes.Red),
                                     Held("item_starPrefab"), Prefab("star effect"), Particles("poof"), Prefab("lightning") };
 
         var fx = kart.AddComponent<KartEffects>();

@@ -36,9 +36,7 @@ namespace UnityEngine
         /// <summary>Takes the object and its children out of the scene: it becomes an asset to instantiate.</summary>
         public static GameObject Prefab(GameObject go)
         {
-            objects.Remove(go); loadingObjects?.Remove(go);
             go.isPrefab = true;
-            foreach (Transform c in go.transform.children) Prefab(c.gameObject);
             return go;
         }
 
@@ -49,7 +47,8 @@ namespace UnityEngine
             else if (awaken) go.awoken = true;
         }
 
-        internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed && !g.isPrefab).ToArray();
+        internal static bool InScene(GameObject g) => !g.destroyed && !g.transform.root.gameObject.isPrefab;
+        internal static IEnumerable<GameObject> Live() => objects.Where(InScene).ToArray();
 
         internal static MethodInfo FindMethod(Type type, string name)
         {
@@ -78,7 +77,7 @@ namespace UnityEngine
         // Awake, then OnEnable, for every script of an object that has become active.
         internal static void Awaken(GameObject go)
         {
-            if (go.isPrefab) return;
+            if (!InScene(go)) return;
             if (loadingObjects != null)
             {
                 if (!loadingObjects.Contains(go.transform.root.gameObject)) loadingObjects.Add(go.transform.root.gameObject);
@@ -217,7 +216,7 @@ namespace UnityEngine
             {
                 var built = loadingObjects;
                 loadingObjects = null;
-                foreach (GameObject go in built.Where(g => g.transform.parent == null && !g.isPrefab && g.activeSelf)) Awaken(go);
+                foreach (GameObject go in built.Where(g => g.transform.parent == null && InScene(g) && g.activeSelf)) Awaken(go);
             }
             SceneManager.RaiseLoaded();
         }

@@ -166,7 +166,7 @@ namespace UnityEngine
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (awoken && activeInHierarchy) Host.AwakenComponent(c);
+            if (awoken && activeInHierarchy && Host.InScene(this)) Host.AwakenComponent(c);
             return c;
         }
 
