@@ -56,6 +56,7 @@ static class TrackScene
         trackCamera.transform.position = new Vector3(50, 30, -30);
         trackCamera.AddComponent<Camera>();
         trackCamera.AddComponent<AudioSource>();
+        trackCamera.AddComponent<AudioListener>();
         trackCamera.AddComponent<Animator>();
         trackCamera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
         var tcb = trackCamera.AddComponent<TrackCameraBehavior>();
