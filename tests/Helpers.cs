@@ -29,7 +29,6 @@ static class Game
     {
         if (erase && File.Exists(PrefsFile)) File.Delete(PrefsFile);
         else PlayerPrefs.Save();   // the engine keeps PlayerPrefs when the program quits
-        foreach (var g in Host.exceptions.GroupBy(e => e.GetType().Name + " " + e.StackTrace.Split('\n')[0])) File.AppendAllText("/tmp/exc.txt", g.Count() + " " + g.Key + "\n");
         Host.Reset();
         foreach (var (field, value) in initial) field.SetValue(null, Copy(value));
         PlayerPrefs.FilePath = PrefsFile;
