@@ -44,17 +44,16 @@ static class Program
     static void Print()
     {
         var lines = new List<string>();
+        Rect last = default;
         foreach (var (rect, text) in GUI.labels)
         {
-            // The highlight is an empty label 15 pixels around the button drawn just before it.
-            if (text.Length == 0 && lines.Count > 0 && GUI.labels.Count > 0 && IsHighlight(rect)) lines[lines.Count - 1] = "> " + lines[lines.Count - 1];
+            // The highlight is an empty label drawn 15 pixels around the button just before it.
+            bool highlight = text.Length == 0 && lines.Count > 0 && Math.Abs(rect.x - (last.x - 15)) < 0.01f
+                             && Math.Abs(rect.y - (last.y - 15)) < 0.01f && Math.Abs(rect.width - (last.width + 30)) < 0.01f;
+            if (highlight) lines[lines.Count - 1] = "> " + lines[lines.Count - 1];
             else if (text.Length > 0) { lines.Add(text.Replace("\n", " / ")); last = rect; }
         }
         Console.WriteLine(string.Join(Environment.NewLine, lines));
         Console.WriteLine("----");
     }
-
-    static Rect last;
-    static bool IsHighlight(Rect r) => Math.Abs(r.x - (last.x - 15)) < 0.01f && Math.Abs(r.width - (last.width + 30)) < 0.01f
-                                    && Math.Abs(r.y - (last.y - 15)) < 0.01f;
 }

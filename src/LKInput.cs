@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 // The game's input layer: six control schemes (two keyboards, four joysticks) that the menus and the
@@ -77,14 +78,8 @@ public static class LKInput
     public static KeyCode Pause = KeyCode.Escape, PauseAlt = KeyCode.JoystickButton7, Back = KeyCode.Backspace, BackAlt = KeyCode.JoystickButton1;
 
     // The bindings Load falls back to when nothing is saved.
-    static readonly KeyCode[][] defaults = Array.ConvertAll(ControlSchemes, s => Array.ConvertAll(new int[9], slot => KeyCode.None));
+    static readonly KeyCode[][] defaults = Array.ConvertAll(ControlSchemes, s => Enumerable.Range(0, 9).Select(slot => s[slot]).ToArray());
     static readonly KeyCode[] universalDefaults = { Pause, PauseAlt, Back, BackAlt };
-
-    static LKInput()
-    {
-        for (int s = 0; s < ControlSchemes.Length; s++)
-            for (int slot = 0; slot < 9; slot++) defaults[s][slot] = ControlSchemes[s][slot];
-    }
 
     static ControlScheme JoystickScheme(int n)
     {

@@ -116,7 +116,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0) => All().TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         public static void SetInt(string key, int value) => All()[key] = value.ToString(CultureInfo.InvariantCulture);
         public static void SetFloat(string key, float value) => All()[key] = value.ToString("R", CultureInfo.InvariantCulture);
-        public static bool HasKey(string key) => All().ContainsKey(key);
         public static void DeleteAll() => All().Clear();
         public static void Save()
         {

@@ -136,7 +136,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float rate) => invokes.Add((mb, method, Time.time + delay, rate));
         internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == mb && i.method == method);
-        internal static void CancelInvoke(MonoBehaviour mb) => invokes.RemoveAll(i => i.mb == mb);
 
         static IEnumerable<MonoBehaviour> Running() =>
             Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
@@ -225,7 +224,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -238,13 +236,13 @@ namespace UnityEngine
 
         internal static void Advance(float step)
         {
-            unscaledDeltaTime = step; unscaledTime += step;
+            unscaledDeltaTime = step;
             scaledDelta = step * timeScale; time += scaledDelta;
             frameCount++;
         }
         internal static void Reset()
         {
-            time = unscaledTime = unscaledDeltaTime = fixedTime = scaledDelta = 0;
+            time = unscaledDeltaTime = fixedTime = scaledDelta = 0;
             frameCount = renderedFrameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f;
         }
     }

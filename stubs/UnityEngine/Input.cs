@@ -33,7 +33,6 @@ namespace UnityEngine
         }
         public static bool GetKey(KeyCode key) => In(now, key);
         public static bool GetKeyDown(KeyCode key) => In(now, key) && !In(before, key);
-        public static bool GetKeyUp(KeyCode key) => !In(now, key) && In(before, key);
         public static string[] GetJoystickNames() => (string[])joystickNames.Clone();
 
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);

@@ -36,9 +36,7 @@ namespace UnityEngine
     public class Texture : Object { }
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; }
-        public int height { get; }
+        public Texture2D(int width, int height) { }
     }
     public class Font : Object { }
     public class Mesh : Object { }
@@ -114,7 +112,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public class Light : Behaviour

@@ -211,7 +211,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name) => Host.Live().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Host.Live().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
@@ -257,8 +256,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
         public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
-        public void CancelInvoke() => Host.CancelInvoke(this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component
@@ -307,7 +304,6 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformPoint(Vector3 p) => InverseTransformVector(p - position);
         public Vector3 InverseTransformVector(Vector3 v)
         {

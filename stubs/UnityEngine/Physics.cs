@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
+        public float dynamicFriction = 0.6f;
         public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -76,13 +76,12 @@ namespace UnityEngine
                 if (instance == null)
                 {
                     var src = sharedMaterial ?? new PhysicMaterial("Default");
-                    instance = new PhysicMaterial(src.name + " (Instance)") { dynamicFriction = src.dynamicFriction, staticFriction = src.staticFriction, bounciness = src.bounciness };
+                    instance = new PhysicMaterial(src.name + " (Instance)") { dynamicFriction = src.dynamicFriction };
                 }
                 return instance;
             }
             set { sharedMaterial = value; instance = null; }
         }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
 
     public class BoxCollider : Collider
@@ -102,8 +101,8 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
     }
 
-    public struct JointSpring { public float spring, damper, targetPosition; }
-    public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
+    public struct JointSpring { public float spring, damper; }
+    public struct WheelFrictionCurve { public float stiffness; }
 
     // Keeps its settings; never grounded, so it turns at 0 rpm.
     public class WheelCollider : Collider
@@ -113,10 +112,8 @@ namespace UnityEngine
         public JointSpring suspensionSpring { get; set; }
         public float mass { get; set; } = 20;
         public float motorTorque { get; set; }
-        public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
         public WheelFrictionCurve sidewaysFriction { get; set; } = new WheelFrictionCurve { stiffness = 1 };
-        public WheelFrictionCurve forwardFriction { get; set; } = new WheelFrictionCurve { stiffness = 1 };
         public bool isGrounded => false;
         public float rpm => 0;
         public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.position; quat = transform.rotation; }
@@ -139,9 +136,7 @@ namespace UnityEngine
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
         public Vector3 impulse { get; }
         public ContactPoint[] contacts { get; }
-        public Vector3 relativeVelocity { get; set; }
     }
 }
