@@ -138,12 +138,13 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        internal GameObject(string name, bool register)
+        // A clone is not awoken here: Instantiate awakens it once its whole hierarchy is copied.
+        internal GameObject(string name, bool awaken)
         {
             this.name = name;
             transform = new Transform();
             Attach(transform);
-            Host.Register(this, register);
+            Host.Register(this, awaken);
         }
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
