@@ -104,7 +104,7 @@ static class TrackScene
         return e;
     }
 
-    static GameObject Held(string name, Component _ = null)
+    static GameObject Held(string name)
     {
         GameObject item = Prefab(name, "Items");
         item.AddComponent<Rigidbody>();
