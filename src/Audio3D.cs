@@ -7,13 +7,13 @@ public static class Audio3D
         if (GameController.mute) return;
     	// Only enabled cameras whose kart has not finished are given a listener position.
     	GameObject[] kartCameras = GameObject.FindGameObjectsWithTag("Kart Camera");
-    	Vector3[] listenerPositions = new Vector3[kartCameras.Length];
+    	System.Collections.Generic.List<Vector3> listenerPositions = new System.Collections.Generic.List<Vector3>();
     	for (int i = 0; i < kartCameras.Length; i++)
     	{
     		if (kartCameras[i].GetComponent<Camera>() && kartCameras[i].GetComponent<Camera>().enabled && !kartCameras[i].GetComponent<KartCamera>().kc.finished)
-    			listenerPositions[i] = kartCameras[i].transform.position;
+    			listenerPositions.Add(kartCameras[i].transform.position);
     	}
-    	Play3DSound(sound, source, soundPosition, radius, volume, pitch, listenerPositions);
+    	Play3DSound(sound, source, soundPosition, radius, volume, pitch, listenerPositions.ToArray());
     }
 
     public static void Play3DSound(AudioClip sound, AudioSource source, Vector3 soundPosition, float radius, float volume, float pitch, Vector3[] listenerPositions)

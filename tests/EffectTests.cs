@@ -26,8 +26,13 @@ public class EffectTests
     public void AnExplosionFadesItsLightAndSoundsLoudestNearAKartCamera()
     {
         GameObject kart = Game.Race();
+        kart.transform.position += new Vector3(300, 0, 300);
+        Host.Frame();
         Vector3 cam = kart.GetComponent<KartParts>().myCamera.transform.position;
         GameObject prefab = kart.GetComponent<KartItems>().itemPrefabs[2].GetComponent<bombControl>().explosionPrefab;
+        UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);   // far from the one enabled kart camera
+        Host.Frame();
+        Assert.Null(GameController.Master.GetComponent<AudioSource>().lastOneShot);
         GameObject boom = UnityEngine.Object.Instantiate(prefab, cam + new Vector3(0, -1, -10), Quaternion.identity);
         Host.Frame();
         AudioSource master = GameController.Master.GetComponent<AudioSource>();
