@@ -163,6 +163,8 @@ public class MenuTests
         Game.Choose(106);
         Game.Choose(6);
         Game.Choose(3);
+        Game.Choose(100);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
         Assert.Equal("Mute", GameController.MasterGC.mainMixer.current.name);
         Game.Choose(300);
         Assert.Equal(GameController.GUIModes.MainMenu, GameController.GUIMode);
@@ -170,6 +172,7 @@ public class MenuTests
         Assert.True(GUIController.fpsCounter);
         Assert.True(GUIController.metric);
         Assert.True(GameController.mute);
+        Assert.Equal(4, QualitySettings.GetQualityLevel());
         Assert.Equal("Mute", GameController.MasterGC.mainMixer.current.name);
     }
 

@@ -66,12 +66,15 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static readonly string[] names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        static int level = 5;
+        // As the engine does, the level last set is kept with the PlayerPrefs under a key of the
+        // engine's own and read back at the next start.
+        const string key = "UnityGraphicsQuality";
+        internal static int? level;
         public static int vSyncCount { get; set; } = 1;
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, names.Length - 1);
-        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level + 1);
-        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level - 1);
+        public static int GetQualityLevel() => level ??= PlayerPrefs.GetInt(key, names.Length - 1);
+        public static void SetQualityLevel(int index) => PlayerPrefs.SetInt(key, (level = Mathf.Clamp(index, 0, names.Length - 1)).Value);
+        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(GetQualityLevel() + 1);
+        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(GetQualityLevel() - 1);
     }
 
     public static class Cursor { public static bool visible { get; set; } = true; }

@@ -30,6 +30,7 @@ namespace UnityEngine
             Time.Reset(); Input.Reset(); GUI.Reset();
             SceneManager.Reset();
             Application.quitRequested = false;
+            QualitySettings.level = null;
             BuildScene = null;
         }
 
