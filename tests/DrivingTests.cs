@@ -30,6 +30,48 @@ public class DrivingTests
         Assert.Equal(15, kart.GetComponent<Rigidbody>().velocity.y, 2);
     }
 
+    // The physics engine's report: every wheel on the ground, turning as at the given speed.
+    static void OnTheGround(GameObject kart, float speed)
+    {
+        WheelCollider[] wheels = kart.GetComponent<KartParts>().wheelColliders;
+        foreach (WheelCollider w in wheels)
+        {
+            w.isGrounded = true;
+            w.rpm = -speed * 30 / (Mathf.PI * wheels[0].radius * wheels[0].transform.localScale.y);
+        }
+    }
+
+    [Fact]
+    public void HoldingDriftWithASteerAtSpeedDriftsAndLettingGoBoosts()
+    {
+        GameObject kart = Game.Race();
+        KartMovement movement = kart.GetComponent<KartMovement>();
+        OnTheGround(kart, movement.nominalMaxSpeed * 0.8f);
+        Input.SetKey(KeyCode.W, true);
+        Input.SetKey(KeyCode.D, true);
+        Input.SetKey(KeyCode.Space, true);
+        Host.Run(0.1f);
+        Assert.Equal(1, movement.driftInside);
+        Host.Run(1.7f);
+        Assert.Equal(2, movement.driftBoostType);
+        Input.SetKey(KeyCode.Space, false);
+        Host.Frame();
+        Assert.Equal(0, movement.driftInside);
+        Assert.Equal(1.7f, movement.boostSeconds, 1);
+    }
+
+    [Fact]
+    public void ABoostPadUnderTheWheelsBoostsTheKart()
+    {
+        GameObject kart = Game.Race();
+        Physics.ground.material = new PhysicMaterial("boostPad") { dynamicFriction = 0.8f };
+        Host.Frame();
+        Assert.Equal(0, kart.GetComponent<KartMovement>().boostSeconds);
+        OnTheGround(kart, 10);
+        Host.Frame();
+        Assert.True(kart.GetComponent<KartMovement>().boostSeconds > 0.9f);
+    }
+
     [Fact]
     public void ACpuFollowsTheWaypointsAndStaysOnTheMainPathAtAFork()
     {

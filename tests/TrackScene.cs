@@ -1,10 +1,10 @@
 using System.Linq;
 using UnityEngine;
 
-// A track scene as the engine would load it from its scene file (scene files are not written): a
-// loop of four checkpoints with AI waypoints on them, the starting grid with a kart template built
-// from the game's own components, the track camera and an item box creator, with blank placeholder
-// prefabs and art. The karts drive along +x from the finish line at the origin.
+// A track scene as the engine would load it from its scene file (scene files are not written): the
+// road as the ground, a loop of four checkpoints with AI waypoints on them, the starting grid with a
+// kart template built from the game's own components, the track camera and an item box creator, with
+// blank placeholder prefabs and art. The karts drive along +x from the finish line at the origin.
 static class TrackScene
 {
     public static readonly Vector3[] Corners = { new Vector3(0, 0, 0), new Vector3(100, 0, 0), new Vector3(100, 0, 100), new Vector3(0, 0, 100) };
@@ -42,6 +42,11 @@ static class TrackScene
             wp.AddComponent<SphereCollider>().isTrigger = true;
             wp.AddComponent<AIwaypointController>().order = (byte)i;
         }
+
+        GameObject road = Obj("Road");
+        road.transform.position = new Vector3(0, -0.5f, 0);
+        Physics.ground = road.AddComponent<BoxCollider>();
+        Physics.ground.sharedMaterial = new PhysicMaterial("road") { dynamicFriction = 0.8f };
 
         GameObject grid = Obj("Starting Positions");
         var spc = grid.AddComponent<startingPositionsController>();

@@ -31,6 +31,7 @@ namespace UnityEngine
             SceneManager.Reset();
             Application.quitRequested = false;
             QualitySettings.level = null;
+            Physics.ground = null;
             BuildScene = null;
         }
 

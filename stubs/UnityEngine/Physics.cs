@@ -1,6 +1,8 @@
-// A plain stand-in for the Unity engine (no Unity here): no physics world. Raycasts hit nothing and
-// contacts are not detected (the host sends OnTriggerEnter, OnCollisionEnter... with SendMessage);
-// bodies keep their settings and each physics step moves a body that is not kinematic by its velocity.
+// A plain stand-in for the Unity engine (no Unity here): no physics world. The host reports what a
+// physics engine would: one ground collider that downward rays hit, wheels' contact and rpm, and
+// contacts (it sends OnTriggerEnter, OnCollisionEnter... with SendMessage); every other ray hits
+// nothing. Bodies keep their settings and each physics step moves a body that is not kinematic by
+// its velocity.
 using System;
 
 namespace UnityEngine
@@ -18,10 +20,22 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { hit = default; return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => false;
+        /// <summary>The ground, set by the host: a downward ray that reaches its height (its transform's y) hits it.</summary>
+        public static Collider ground;
+
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray.origin, ray.direction, out hit, maxDistance, ~0);
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(origin, direction, out _, maxDistance, ~0);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask,
-                                   QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hit = default; return false; }
+                                   QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            hit = default;
+            direction = direction.normalized;
+            if (!ground || direction.y >= 0 || (layerMask & 1 << ground.gameObject.layer) == 0) return false;
+            float distance = (ground.transform.position.y - origin.y) / direction.y;
+            if (distance < 0 || distance > maxDistance) return false;
+            hit = new RaycastHit { collider = ground, point = origin + direction * distance, normal = Vector3.up, distance = distance };
+            return true;
+        }
 
         internal static void Step(float dt)
         {
@@ -104,7 +118,7 @@ namespace UnityEngine
     public struct JointSpring { public float spring, damper; }
     public struct WheelFrictionCurve { public float stiffness; }
 
-    // Keeps its settings; never grounded, so it turns at 0 rpm.
+    // Keeps its settings; the host reports its contact with the ground and its rpm.
     public class WheelCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
@@ -114,8 +128,8 @@ namespace UnityEngine
         public float motorTorque { get; set; }
         public float steerAngle { get; set; }
         public WheelFrictionCurve sidewaysFriction { get; set; } = new WheelFrictionCurve { stiffness = 1 };
-        public bool isGrounded => false;
-        public float rpm => 0;
+        public bool isGrounded { get; set; }
+        public float rpm { get; set; }
         public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.position; quat = transform.rotation; }
     }
 
