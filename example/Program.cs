@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 // The start: does the host's part for the game and no more. It loads scene 0, runs frames at a fixed
 // step, takes keys from standard input (one command a line: a KeyCode name taps that key, "hold NAME"
-// and "release NAME" for chords, "wait SECONDS" runs that long) and after each command prints the
-// text of the labels the screen drew, "> " marking the highlighted button.
+// and "release NAME" for chords, "wait SECONDS" runs that long, "joystick NAME" connects a joystick,
+// "axis J A VALUE" sets axis A of joystick J) and after each command prints the text of the labels
+// the screen drew, "> " marking the highlighted button, "[...]" a label on the chosen look and "_" a
+// button with empty text.
 static class Program
 {
     static void Main()
@@ -27,6 +30,17 @@ static class Program
                 Input.SetKey(chordKey, words[0] == "hold");
                 Host.Frame();
             }
+            else if (words[0] == "joystick" && words.Length > 1)
+            {
+                Input.joystickNames = Input.joystickNames.Append(string.Join(" ", words, 1, words.Length - 1)).ToArray();
+                Host.Frame();
+            }
+            else if (words[0] == "axis" && words.Length == 4 && int.TryParse(words[1], out int joystick) && int.TryParse(words[2], out int axis)
+                     && float.TryParse(words[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+            {
+                Input.SetJoystickAxis(joystick, axis, value);
+                Host.Frame();
+            }
             else if (words.Length == 1 && Enum.TryParse(words[0], true, out KeyCode key))
             {
                 Input.SetKey(key, true);
@@ -45,13 +59,19 @@ static class Program
     {
         var lines = new List<string>();
         Rect last = default;
-        foreach (var (rect, text) in GUI.labels)
+        foreach (var (rect, text, background) in GUI.labels)
         {
             // The highlight is an empty label drawn 15 pixels around the button just before it.
             bool highlight = text.Length == 0 && lines.Count > 0 && Math.Abs(rect.x - (last.x - 15)) < 0.01f
                              && Math.Abs(rect.y - (last.y - 15)) < 0.01f && Math.Abs(rect.width - (last.width + 30)) < 0.01f;
             if (highlight) lines[lines.Count - 1] = "> " + lines[lines.Count - 1];
-            else if (text.Length > 0) { lines.Add(text.Replace("\n", " / ")); last = rect; }
+            else
+            {
+                // The chosen look: the bright red background the game gives a selected option.
+                string shown = text.Length == 0 ? "_" : text.Replace("\n", " / ");
+                lines.Add(background.Equals(new Color(1, 0, 0, 0.9f)) ? "[" + shown + "]" : shown);
+                last = rect;
+            }
         }
         Console.WriteLine(string.Join(Environment.NewLine, lines));
         Console.WriteLine("----");

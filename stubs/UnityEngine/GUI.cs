@@ -32,16 +32,17 @@ namespace UnityEngine
     {
         public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
         public static int depth;
-        /// <summary>The text and place of each label drawn in the last OnGUI pass, in drawing order.</summary>
-        public static readonly List<(Rect rect, string text)> labels = new List<(Rect, string)>();
+        /// <summary>The text, place and background colour of each label drawn in the last OnGUI pass, in drawing order.</summary>
+        public static readonly List<(Rect rect, string text, Color background)> labels = new List<(Rect, string, Color)>();
         /// <summary>The textures drawn in the last OnGUI pass, with their places.</summary>
         public static readonly List<(Rect rect, Texture texture)> textures = new List<(Rect, Texture)>();
 
         internal static void Reset() { labels.Clear(); textures.Clear(); }
 
-        public static void Label(Rect position, string text) => labels.Add((position, text));
-        public static void Label(Rect position, string text, GUIStyle style) => labels.Add((position, text));
-        public static void Box(Rect position, string text, GUIStyle style) => labels.Add((position, text));
+        public static void Label(Rect position, string text) => labels.Add((position, text, backgroundColor));
+        public static void Label(Rect position, string text, GUIStyle style) => labels.Add((position, text, backgroundColor));
+        // The game draws boxes only as the screen's fade overlay, which has no text.
+        public static void Box(Rect position, string text, GUIStyle style) { }
         public static void DrawTexture(Rect position, Texture image) => textures.Add((position, image));
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) => textures.Add((position, image));
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) => textures.Add((position, image));
