@@ -2024,7 +2024,7 @@ public class GUIController : MonoBehaviour {
 			{
 				if(menu_IDHighlighted < 400)
 				{
-					if(!GameController.courseEnabled[menu_IDHighlighted % 100 + menu_IDHighlighted / 100 * 4])
+					if(!GameController.courseEnabled[menu_IDHighlighted / 100 + menu_IDHighlighted % 100 * 4])
 					{
                         sound.Invalid();
 					}

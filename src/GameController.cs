@@ -125,6 +125,7 @@ public class GameController : MonoBehaviour
 			MasterGC = this;
 		} else {
 			Destroy(this.gameObject);
+			return;
 		}
 
 		if (Application.isMobilePlatform && Screen.height >= 600) {

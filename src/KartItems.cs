@@ -870,7 +870,8 @@ public class KartItems : MonoBehaviour
     {
         // Nothing is lost while a star is active or during a boo ride.
         if (starTimer > 0 || (myItem == 22 && itemUseTimer > 0 && itemEquipped)) return;
-        if (choosingItem) sfx.ItemBoxGet();
+        // While the roulette spins, myItem is only the value on show, so nothing is dropped.
+        if (choosingItem) { sfx.ItemBoxGet(); myItem = 0; }
         choosingItem=false;
         itemTimer = 0;
         for (int i = 0; i < 3; i++)

@@ -58,7 +58,7 @@ public class startingPositionsController : MonoBehaviour {
                 // here is weight, index 1 handling, index 2 maxSpeed and index 3 accel.
                 kc.movement.nominalMaxSpeed = GameController.racer[row[i]].getKartStats()[0] * classSpeedFactor;
 
-                kc.movement.acceleration = GameController.racer[row[i]].getKartStats()[1] + Mathf.Max(1, classSpeedFactor/2);
+                kc.movement.acceleration = GameController.racer[row[i]].getKartStats()[1] * Mathf.Max(1, classSpeedFactor/2);
 
                 kc.GetComponent<Rigidbody>().mass = GameController.racer[row[i]].getKartStats()[2] * 0.25f;
 

@@ -170,7 +170,11 @@ public class ItemTests
         Items(1).myItem = 21;
         GameController.racer[1].car.GetComponent<KartMovement>().AIControlled = false;
         GameController.racer[1].car.GetComponent<KartMovement>().inputMethod = LKInput.ControlType.Keyboard2;
+        Game.Trigger(GameController.racer[3].car, GameObject.FindGameObjectWithTag("Item Box"));
+        Host.Frame();
+        Items(3).myItem = 17;   // the roulette shows three mushrooms
         Game.Tap(KeyCode.RightShift);
+        Assert.Equal(0, GameObject.FindGameObjectsWithTag("Items").Count(g => g.name == "item_strawberryPrefab(Clone)"));
         Assert.Equal(0, Items(0).lightningLeft);
         Assert.InRange(Items(2).lightningLeft, 0.1f, 9);
         Assert.True(GameController.racer[2].car.GetComponent<KartMovement>().disabledTime > 0);

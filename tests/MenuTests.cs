@@ -148,6 +148,11 @@ public class MenuTests
         Game.Tap(KeyCode.D, 2);
         Host.Run(0.4f);
         Assert.Equal(GameController.GUIModes.CourseSelect, GameController.GUIMode);
+        GameController.courseEnabled[6] = false;   // the tile in row 2, column 1
+        Game.Choose(201);
+        Assert.Equal("invalid", GameController.Master.GetComponent<AudioSource>().lastOneShot.name);
+        GameController.courseEnabled[6] = true;
+        GameController.courseEnabled[9] = false;   // the tile in row 1, column 2
         Game.Choose(201);
         Host.Run(1.1f);
         Assert.Equal(10, SceneManager.GetActiveScene().buildIndex);

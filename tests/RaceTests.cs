@@ -25,6 +25,7 @@ public class RaceTests
         Assert.EndsWith("/ Human", p2.name);
         Assert.Equal(LKInput.ControlType.Keyboard2, p2.movement.inputMethod);
         Assert.Equal(GameController.racer[1].getKartStats()[0] * GameController.GetClassSpeedFactor(), p2.movement.nominalMaxSpeed);
+        Assert.Equal(GameController.racer[1].getKartStats()[1] * Mathf.Max(1, GameController.GetClassSpeedFactor() / 2), p2.movement.acceleration);
         Assert.Equal(new Rect(0, 0.5f, 1, 0.5f), Game.Kart(0).kartParts.myCamera.rect);
         Assert.Equal(new Rect(0, 0, 1, 0.5f), p2.kartParts.myCamera.rect);
         Assert.False(Game.Kart(2).effects.audioActive);
@@ -157,6 +158,14 @@ public class RaceTests
         Assert.Contains("Congratulations!", Game.Labels);
         Assert.Equal(1, trophy.place);
         Assert.Equal("gold", Object.FindObjectOfType<trophy>().GetComponent<Renderer>().sharedMaterial.name);
+        Racer winner = GameController.racer[0];
+        short points = winner.points;
+        Host.exceptions.Clear();
+        SceneManager.LoadScene(0);   // the title scene's game controller wakes again
+        Host.Frame();
+        Assert.Empty(Host.exceptions);
+        Assert.Same(winner, GameController.racer[0]);
+        Assert.Equal(points, winner.points);
     }
 
     [Fact]

@@ -149,10 +149,12 @@ namespace UnityEngine
                 if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Call(mb, message);
         }
 
+        // As in the engine, a script whose object is destroyed before its first frame (Destroy in
+        // Awake) gets no Start, and so no Update.
         static void StartPending()
         {
             MonoBehaviour[] pending;
-            while ((pending = Running().Where(mb => !mb.started).ToArray()).Length > 0)
+            while ((pending = Running().Where(mb => !mb.started && !doomed.Any(d => d.at <= Time.time && (d.obj == mb || d.obj == mb.gameObject))).ToArray()).Length > 0)
                 foreach (MonoBehaviour mb in pending)
                     if (!mb.started && !mb.destroyed) { mb.started = true; Call(mb, "Start"); }
         }
