@@ -23,7 +23,7 @@ public class FPS : MonoBehaviour
         // over and a long stall catches up in a single frame.
         while (interval <= 0) {
             // New fps = total number of frames over the last interval / total amount of time for that interval
-            fps = (float)frames / timetorender;
+            if (frames > 0) fps = (float)frames / timetorender;
             // One more interval has passed
             interval++;
             // Reset the amount of time rendering

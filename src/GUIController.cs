@@ -1441,7 +1441,7 @@ public class GUIController : MonoBehaviour {
 					// records to write to. CPUs are added when the selection finishes.
 					gc.InitializeRacers (GameController.humanPlayers, true, 0);
 				}
-				else if (menu_IDHighlighted == 601)
+				else if (menu_IDHighlighted == 600)
 				{
                     sound.Invalid();
 				}
@@ -2762,7 +2762,7 @@ public class GUIController : MonoBehaviour {
 					if (!triggeredVert) { down = true; triggeredVert = true; }
 				}
 				if (Mathf.Max(Mathf.Abs (Input.GetAxisRaw ("Universal Vertical")),
-				              Mathf.Abs (LKInput.ControlSchemes[0].GetHorizontalAxis() * 
+				              Mathf.Abs (LKInput.ControlSchemes[0].GetVerticalAxis() * 
 				                         	(LKInput.ControlSchemes[0].type != LKInput.ControlType.Touchscreen ? 0 : 1))) <= 0.3f)
 				{
 					triggeredVert = false;
@@ -2781,14 +2781,15 @@ public class GUIController : MonoBehaviour {
 					if (!triggeredButton) { back = true; triggeredButton = true; }
 				}
 				if (Mathf.Max(Mathf.Abs (Input.GetAxisRaw ("Universal Select")),
-				              Mathf.Abs (LKInput.ControlSchemes[0].GetHorizontalAxis() *
+				              Mathf.Abs (LKInput.ControlSchemes[0].GetThrottleAxis() *
 				                         	(LKInput.ControlSchemes[0].type != LKInput.ControlType.Touchscreen ? 0 : 1))) <= 0.3f)
 				{
 					triggeredButton = false;
 				}
 
-				// Unscaled time, so the 0.5 s input delay runs while the game is paused.
-				animationTimer += Time.unscaledDeltaTime;
+				// Unscaled time, so the 0.5 s input delay runs while the game is paused; OnGUI runs
+				// more than once a frame, so only the repaint pass advances it.
+				if (Event.current.type == EventType.Repaint) animationTimer += Time.unscaledDeltaTime;
 				
 				mainStyle.font = font[0];
 				mainStyle.fontSize = h / 16;

@@ -236,7 +236,7 @@ public class KartInit : MonoBehaviour {
 
 
 		//Camera far clipping plane
-		kartParts.myCamera.farClipPlane = (1500f/GameController.humanPlayers)+500;
+		kartParts.myCamera.farClipPlane = (1500f/Mathf.Max((int)GameController.humanPlayers, 1))+500;
 		if(Application.isMobilePlatform) kartParts.myCamera.GetComponent<Camera>().farClipPlane = 500;
 		if(QualitySettings.GetQualityLevel() < 2)
 			 kartParts.myCamera.farClipPlane *= 0.65f;

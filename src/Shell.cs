@@ -207,7 +207,7 @@ public class shell : MonoBehaviour {
 	 	// A contact point below -0.25 in local height counts as landing on top and costs no
 	 	// health.
 	 	if(transform.InverseTransformPoint(col.contacts[0].point).y > -0.25f) {//if we've been hit from the top no worries
-			if(col.gameObject != GetComponent<itemHolding>().owner || trackDelay == 0f) 
+			if(col.gameObject != GetComponent<itemHolding>().owner || trackDelay <= 0f) 
 			{
 				// A blue shell that has both a target and a heading loses no health on collisions.
 				if(!(type == ShellTypes.Blue && target != null && headingTo != null))

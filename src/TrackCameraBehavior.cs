@@ -149,13 +149,12 @@ public class TrackCameraBehavior : MonoBehaviour {
                             if (GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>())
                                 GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>().focalTransform = cameraFollow.transform;
 
-                            this.gameObject.transform.position = cameraFollow.gameObject.GetComponent<KartMovement>().nextWaypoint.transform.position +
-                                new Vector3( Random.Range(-5, 6), Random.Range(4, 12), Random.Range(-5, 6));
-
                             smallestDist = Vector3.Distance(this.transform.position, go.transform.position);
 
                         }
                     }
+                    this.gameObject.transform.position = cameraFollow.gameObject.GetComponent<KartMovement>().nextWaypoint.transform.position +
+                        new Vector3( Random.Range(-5, 6), Random.Range(4, 12), Random.Range(-5, 6));
                 }
 
 
@@ -277,7 +276,7 @@ public class TrackCameraBehavior : MonoBehaviour {
             }
 
             gameObject.GetComponent<AudioSource>().pitch = 1;
-            gameObject.GetComponent<AudioSource>().volume = 1;
+            if (!playingRaceResultsMusic) gameObject.GetComponent<AudioSource>().volume = 1;
             if (!playingRaceResultsMusic) {
                 playingRaceResultsMusic = true;
 

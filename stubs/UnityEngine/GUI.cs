@@ -11,6 +11,14 @@ namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum EventType { Repaint }
+
+    /// <summary>The event an OnGUI pass handles: the stand-in runs one pass a frame, the repaint.</summary>
+    public class Event
+    {
+        public static Event current { get; } = new Event();
+        public EventType type => EventType.Repaint;
+    }
 
     public class GUIStyleState
     {
