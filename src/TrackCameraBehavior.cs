@@ -276,7 +276,6 @@ public class TrackCameraBehavior : MonoBehaviour {
             }
 
             gameObject.GetComponent<AudioSource>().pitch = 1;
-            if (!playingRaceResultsMusic) gameObject.GetComponent<AudioSource>().volume = 1;
             if (!playingRaceResultsMusic) {
                 playingRaceResultsMusic = true;
 
