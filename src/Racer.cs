@@ -132,68 +132,68 @@ public class Racer {
 
     /// <summary>
     /// Kart tables are indexed by kartID and bonus tables by characterID; each holds nine entries
-    /// matching kartNames and charNames. Returns {weight, handling, maxSpeed, accel}, e.g. kart 0
+    /// matching kartNames and charNames. Returns {maxSpeed, accel, weight, handling}, e.g. kart 0
     /// with character 0 gives {31, 2.1, 345, 1}.
     /// </summary>
     public float[] getKartStats() {
 
         //                               0   1   2     3    4   5    6     7     8   
-        float[] xMaxSpeedBonus = new float[]  {70, 75, 100, 150, 55, 80, 120, 35, 10};
-        float maxSpeedBonus = 70;
+        float[] xWeightBonus = new float[]  {70, 75, 100, 150, 55, 80, 120, 35, 10};
+        float weightBonus = 70;
 
         //                               0    1     2     3     4     5      6    7     8
-        float[] xAccelBonus = new[] { 0, 0, -0.05f, 0.05f, 0.10f, -0.05f, 0.15f, -0.1f, 0.05f };
-        float accelBonus = 1;
+        float[] xHandlingBonus = new[] { 0, 0, -0.05f, 0.05f, 0.10f, -0.05f, 0.15f, -0.1f, 0.05f };
+        float handlingBonus = 1;
 
         //                             0  1   2     3    4    5   6    7  8
-        float[] xHandlingBonus = new[] { 0, -0.1f, -0.2f, -0.1f, 0.5f, 0.10f, -0.2f, 0, 0.3f };
-        float handlingBonus = 0;
+        float[] xAccelBonus = new[] { 0, -0.1f, -0.2f, -0.1f, 0.5f, 0.10f, -0.2f, 0, 0.3f };
+        float accelBonus = 0;
 
         //                               0  1   2  3 4 5 6  7 8
-        float[] xWeightBonus = new float[]  { 0, 1, 2, 1, -3, -1, 2 ,3, -2 };
-        float weightBonus = 0;
+        float[] xMaxSpeedBonus = new float[]  { 0, 1, 2, 1, -3, -1, 2 ,3, -2 };
+        float maxSpeedBonus = 0;
 
         //                           0    1    2     3    4    5   6    7  8
-        float[] xMaxSpeed = new float[] { 275, 425, 325, 550, 475, 150, 375, 500, 450 };
-        float maxSpeed = 200;
+        float[] xWeight = new float[] { 275, 425, 325, 550, 475, 150, 375, 500, 450 };
+        float weight = 200;
 
         //                           0  1     2     3    4     5     6    7     8                
-        float[] xAccel = new[] { 1, 0.95f, 1.20f, 0.95f, 0.9f, 1.0f, 1.05f, 0.95f, 1.15f };
-        float accel = 1;
+        float[] xHandling = new[] { 1, 0.95f, 1.20f, 0.95f, 0.9f, 1.0f, 1.05f, 0.95f, 1.15f };
+        float handling = 1;
 
         //                            0   1    2   3   4   5  6  7  8       
-        float[] xHandling = new[] { 2.1f, 1.9f, 2.5f, 1.5f, 1.7f, 3.4f, 1.6f, 2.7f, 1.3f };
-        float handling = 2;
+        float[] xAccel = new[] { 2.1f, 1.9f, 2.5f, 1.5f, 1.7f, 3.4f, 1.6f, 2.7f, 1.3f };
+        float accel = 2;
 
         //                            0   1   2  3   4  5 6  7 8
-        float[] xWeight = new float[] { 31, 33, 30, 38, 36, 28, 37, 29, 41 };
-        float weight = 30;
+        float[] xMaxSpeed = new float[] { 31, 33, 30, 38, 36, 28, 37, 29, 41 };
+        float maxSpeed = 30;
 
         // Out-of-range IDs keep the default base values declared above instead of throwing.
-        if (Mathf.Clamp(kartID, 0, (int)xMaxSpeed.Length - 1) == kartID) {
-            weight = xWeight[kartID];
-            handling = xHandling[kartID];
+        if (Mathf.Clamp(kartID, 0, xWeight.Length - 1) == kartID) {
             maxSpeed = xMaxSpeed[kartID];
             accel = xAccel[kartID];
+            weight = xWeight[kartID];
+            handling = xHandling[kartID];
         }
 
-        if (Mathf.Clamp(characterID, 0, (int)xMaxSpeedBonus.Length - 1) == characterID) {
-            maxSpeedBonus = xMaxSpeedBonus[characterID];
-            accelBonus = xAccelBonus[characterID];
-            handlingBonus = xHandlingBonus[characterID];
+        if (Mathf.Clamp(characterID, 0, xWeightBonus.Length - 1) == characterID) {
             weightBonus = xWeightBonus[characterID];
+            handlingBonus = xHandlingBonus[characterID];
+            accelBonus = xAccelBonus[characterID];
+            maxSpeedBonus = xMaxSpeedBonus[characterID];
         }
 
-
-        maxSpeed = maxSpeed + maxSpeedBonus;
-
-        accel = accel + accelBonus;
-
-        handling = handling + handlingBonus;
 
         weight = weight + weightBonus;
 
-        return new float[] { weight, handling, maxSpeed, accel };
+        handling = handling + handlingBonus;
+
+        accel = accel + accelBonus;
+
+        maxSpeed = maxSpeed + maxSpeedBonus;
+
+        return new float[] { maxSpeed, accel, weight, handling };
 
     }
 

@@ -54,8 +54,7 @@ public class startingPositionsController : MonoBehaviour {
 
                 kc.characterID = GameController.racer[row[i]].characterID;
                 kc.kartID = GameController.racer[row[i]].kartID;
-                // getKartStats returns weight, handling, maxSpeed, accel in that order, so index 0
-                // here is weight, index 1 handling, index 2 maxSpeed and index 3 accel.
+                // getKartStats returns maxSpeed, accel, weight, handling in that order.
                 kc.movement.nominalMaxSpeed = GameController.racer[row[i]].getKartStats()[0] * classSpeedFactor;
 
                 kc.movement.acceleration = GameController.racer[row[i]].getKartStats()[1] * Mathf.Max(1, classSpeedFactor/2);
