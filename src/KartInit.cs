@@ -29,8 +29,8 @@ public class KartInit : MonoBehaviour {
 		Vector3 characterPositionOffset = new Vector3(0.4f, -0.3f, 0);
 		Vector3 wheelPosition = new Vector3(-1.1f, -.5f, 0.9f);
 		Vector3 wheelSize = new Vector3(1, 1, 1);
-		Vector3 wheelObjectSize = new Vector3(1.3f, -0.4f, 0.95f);
-		Vector3 wheelObjectObjectSize = new Vector3(2, 1.2f, 1.2f);
+		Vector3 backWheelPosition = new Vector3(1.3f, -0.4f, 0.95f);
+		Vector3 backWheelSize = new Vector3(2, 1.2f, 1.2f);
 		Vector3 boxSize = new Vector3(4, 1, 2);
 		float suspensionDistance = 0.45f;
 		int normalEngineNoiseID = 0;
@@ -46,8 +46,8 @@ public class KartInit : MonoBehaviour {
 		case 1:
 			wheelPosition = new Vector3(-.7f, -0.74f, 0.65f);
 			wheelSize = new Vector3(0.81f, 0.9f, 0.9f);
-			wheelObjectSize = new Vector3(1.4f, -0.72f, 0.75f);
-			wheelObjectObjectSize = new Vector3(1f, 0.9f, 0.9f);
+			backWheelPosition = new Vector3(1.4f, -0.72f, 0.75f);
+			backWheelSize = new Vector3(1f, 0.9f, 0.9f);
 
 			exhaustPositionOffset = new Vector3(1.95f, -0.1f, 0.63f);
 			characterPositionOffset = new Vector3(0.3f, -0.2f, -0.4f);
@@ -61,8 +61,8 @@ public class KartInit : MonoBehaviour {
 		case 2:
 			wheelPosition = new Vector3(-1.1f, -.5f, 1);
 			wheelSize = new Vector3(1, 1.2f, 1.2f);
-			wheelObjectSize = new Vector3(1.3f, -.5f, 1);
-			wheelObjectObjectSize = new Vector3(1.4f, 1.2f, 1.2f);
+			backWheelPosition = new Vector3(1.3f, -.5f, 1);
+			backWheelSize = new Vector3(1.4f, 1.2f, 1.2f);
 			exhaustPositionOffset = new Vector3(2.05f, -0.685f, 0.75f);
 			characterPositionOffset = new Vector3(-0.5f, -.2f, 0);
 			boxSize = new Vector3(4, 1.2f, 2);
@@ -71,8 +71,8 @@ public class KartInit : MonoBehaviour {
 		case 3:
 			wheelPosition = new Vector3(-1.1f, -.55f, 0.9f);
 			wheelSize = new Vector3(1, 1.2f, 1.2f);
-			wheelObjectSize = new Vector3(1.3f, -.5f, 0.85f);
-			wheelObjectObjectSize = new Vector3(0.9f, 1.2f, 1.2f);
+			backWheelPosition = new Vector3(1.3f, -.5f, 0.85f);
+			backWheelSize = new Vector3(0.9f, 1.2f, 1.2f);
 			exhaustPositionOffset = new Vector3(2.05f, -0.685f, 0.55f);
 			characterPositionOffset = new Vector3(-0.5f, -.2f, 0);
 			boxSize = new Vector3(4, 1.2f, 2.1f);
@@ -83,8 +83,8 @@ public class KartInit : MonoBehaviour {
 		case 4:
 			wheelPosition = new Vector3(-1.4f, -.25f, 1.2f);
 			wheelSize = new Vector3(1.6f, 1.9f, 1.9f);
-			wheelObjectSize = new Vector3(1.3f, -.5f, 0.9f);
-			wheelObjectObjectSize = new Vector3(1.6f, 1.6f, 1.6f);
+			backWheelPosition = new Vector3(1.3f, -.5f, 0.9f);
+			backWheelSize = new Vector3(1.6f, 1.6f, 1.6f);
 			exhaustPositionOffset = new Vector3(0.38f, 0.9f, 0.95f);
 			characterPositionOffset = new Vector3(0.5f, -.15f, 0);
 			boxSize = new Vector3(4.3f, 1.4f, 2.5f);
@@ -97,8 +97,8 @@ public class KartInit : MonoBehaviour {
 		case 5:
 			wheelPosition = new Vector3(-0.46f, -.70f, 0.45f);
 			wheelSize = new Vector3(0.55f, 0.75f, 0.75f);
-			wheelObjectSize = new Vector3(0.69f, -0.75f, 0.45f);
-			wheelObjectObjectSize = new Vector3(0.55f, 0.75f, 0.75f);
+			backWheelPosition = new Vector3(0.69f, -0.75f, 0.45f);
+			backWheelSize = new Vector3(0.55f, 0.75f, 0.75f);
 			exhaustPositionOffset = new Vector3(1f, -0.15f, 0.35f);
 			characterPositionOffset = new Vector3(0.7f, 0f, 0);
 			boxSize = new Vector3(2.1f, 1.1f, 1.2f);
@@ -109,8 +109,8 @@ public class KartInit : MonoBehaviour {
 		case 6:
 			wheelPosition = new Vector3(-0.7f, -.5f, 0.85f);
 			wheelSize = new Vector3(1.2f, 1.3f, 1.3f);
-			wheelObjectSize = new Vector3(1.4f, -.4f, 1);
-			wheelObjectObjectSize = new Vector3(1.8f, 1.6f, 1.6f);
+			backWheelPosition = new Vector3(1.4f, -.4f, 1);
+			backWheelSize = new Vector3(1.8f, 1.6f, 1.6f);
 			exhaustPositionOffset = new Vector3(.5f, 1.4f, 0.8f);
 			characterPositionOffset = new Vector3(1.2f, -.2f, 0);
 			boxSize = new Vector3(3.4f, 1f, 2);
@@ -121,8 +121,8 @@ public class KartInit : MonoBehaviour {
 		case 7:
 			wheelPosition = new Vector3(-.8f, -.75f, 0.95f);
 			wheelSize = new Vector3(1.2f, 0.8f, 0.8f);
-			wheelObjectSize = new Vector3(0.8f, -.7f, 0.95f);
-			wheelObjectObjectSize = new Vector3(1.2f, 1f, 1f);
+			backWheelPosition = new Vector3(0.8f, -.7f, 0.95f);
+			backWheelSize = new Vector3(1.2f, 1f, 1f);
 			exhaustPositionOffset = new Vector3(-0.1f, 1.2f, 0.7f);
 			characterPositionOffset = new Vector3(0.9f, -0.3f, 0);
 			boxSize = new Vector3(3.2f, 1.1f, 2.2f);
@@ -135,8 +135,8 @@ public class KartInit : MonoBehaviour {
 		case 8:
 			 wheelPosition = new Vector3(-1.5f, -.3f, 1);
 			 wheelSize = new Vector3(1, 1.2f, 1.2f);
-			 wheelObjectSize = new Vector3(1.7f, -.3f, 1);
-			 wheelObjectObjectSize = new Vector3(1f, 1.2f, 1.2f);
+			 backWheelPosition = new Vector3(1.7f, -.3f, 1);
+			 backWheelSize = new Vector3(1f, 1.2f, 1.2f);
 			 exhaustPositionOffset = new Vector3(2.3f, -0.4f, 0.8f);
 			 characterPositionOffset = new Vector3(0.4f, -.3f, 0);
 			 boxSize = new Vector3(4.4f, 1f, 2.3f);
@@ -150,25 +150,25 @@ public class KartInit : MonoBehaviour {
 		// Each side's wheels mirror the other side by flipping local z, so only one position per
 		// axle is set per kart.
 		kartParts.wheels[1].transform.localPosition = Vector3.Scale(wheelPosition, new Vector3(1, 1, -1));
-		kartParts.wheels[2].transform.localPosition = wheelObjectSize;
-		kartParts.wheels[3].transform.localPosition = Vector3.Scale(wheelObjectSize, new Vector3(1, 1, -1));
+		kartParts.wheels[2].transform.localPosition = backWheelPosition;
+		kartParts.wheels[3].transform.localPosition = Vector3.Scale(backWheelPosition, new Vector3(1, 1, -1));
 
 		kartParts.wheels[0].transform.localScale = wheelSize;
 		kartParts.wheels[1].transform.localScale = wheelSize;
-		kartParts.wheels[2].transform.localScale = wheelObjectObjectSize;
-		kartParts.wheels[3].transform.localScale = wheelObjectObjectSize;
+		kartParts.wheels[2].transform.localScale = backWheelSize;
+		kartParts.wheels[3].transform.localScale = backWheelSize;
 
 		kartParts.wheelColliders[0].transform.localPosition = wheelPosition;
 		kartParts.wheelColliders[1].transform.localPosition = Vector3.Scale(wheelPosition, new Vector3(1, 1, -1));
-		kartParts.wheelColliders[2].transform.localPosition = wheelObjectSize;
-		kartParts.wheelColliders[3].transform.localPosition = Vector3.Scale(wheelObjectSize, new Vector3(1, 1, -1));
+		kartParts.wheelColliders[2].transform.localPosition = backWheelPosition;
+		kartParts.wheelColliders[3].transform.localPosition = Vector3.Scale(backWheelPosition, new Vector3(1, 1, -1));
 
 		// Collider radius is multiplied, not assigned, so calling Init twice on the same kart
 		// would grow the wheels again.
 		kartParts.wheelColliders[0].radius *= wheelSize.y;
 		kartParts.wheelColliders[1].radius *= wheelSize.y;
-		kartParts.wheelColliders[2].radius *= wheelObjectObjectSize.y;
-		kartParts.wheelColliders[3].radius *= wheelObjectObjectSize.y;
+		kartParts.wheelColliders[2].radius *= backWheelSize.y;
+		kartParts.wheelColliders[3].radius *= backWheelSize.y;
 
 		kartParts.wheelColliders[0].suspensionDistance = suspensionDistance;
 		kartParts.wheelColliders[1].suspensionDistance = suspensionDistance;
@@ -229,14 +229,14 @@ public class KartInit : MonoBehaviour {
 		// Volume falls with the square root of the local player count, so the total loudness of
 		// several engines stays near that of one: 1 player gives 0.4 and 4 players give 0.2.
 		// Max(...,1) keeps zero players from dividing by zero.
-		GetComponent<AudioSource>().volume = Mathf.Sqrt(1f/Mathf.Max((int)GameController.humanPlayers, 1))*0.4f;
+		GetComponent<AudioSource>().volume = Mathf.Sqrt(1f/Mathf.Max(GameController.humanPlayers, 1))*0.4f;
 		GetComponent<AudioSource>().clip = engineNoises[normalEngineNoiseID];
 		if(GetComponent<AudioSource>().enabled)
 			GetComponent<AudioSource>().Play();
 
 
 		//Camera far clipping plane
-		kartParts.myCamera.farClipPlane = (1500f/Mathf.Max((int)GameController.humanPlayers, 1))+500;
+		kartParts.myCamera.farClipPlane = (1500f/Mathf.Max(GameController.humanPlayers, 1))+500;
 		if(Application.isMobilePlatform) kartParts.myCamera.GetComponent<Camera>().farClipPlane = 500;
 		if(QualitySettings.GetQualityLevel() < 2)
 			 kartParts.myCamera.farClipPlane *= 0.65f;
