@@ -69,7 +69,7 @@ public class KartItems : MonoBehaviour
         Quaternion faceForwardCar = transform.rotation;
         // The projectile launch speed grows with the class speed factor but never falls below 80.
         // For example, a factor of 2 gives max(80, 120) = 120.
-        float shootAngle = Mathf.Max(80, GameController.GetClassSpeedFactor() * 60);
+        float shootSpeed = Mathf.Max(80, GameController.GetClassSpeedFactor() * 60);
         // Both rotations point along the kart's local x axis, which the code treats as forward
         // (transform.right). faceForward uses transform.up as the look direction and is used for
         // green-shell and bomb models. faceForwardCar uses transform.right and is used for the
@@ -168,8 +168,7 @@ public class KartItems : MonoBehaviour
 
         if (itemButtonPress)
         {
-            byte myIt = myItem;
-            switch (myIt)
+            switch (myItem)
             {
                 case 1: //green spawn front
                 case 5: //red spawn front
@@ -185,7 +184,7 @@ public class KartItems : MonoBehaviour
                     // Single items spawn on the first press frame and are re-posed every frame
                     // while the button is held, in the itemButtonHold block below. They are thrown
                     // on release.
-                    itemInstances[0] = Instantiate(itemPrefabs[prefabID], transform.position, (myIt == 1 || myIt == 14) ? faceForward : faceForwardCar);
+                    itemInstances[0] = Instantiate(itemPrefabs[prefabID], transform.position, (myItem == 1 || myItem == 14) ? faceForward : faceForwardCar);
                     if (myItem == 5) itemInstances[0].GetComponent<shell>().type = shell.ShellTypes.Green;
                     if (myItem == 9) itemInstances[0].GetComponent<shell>().type = shell.ShellTypes.Red;
                     // Being parented to the kart also keeps these objects out of the kart's own
@@ -278,7 +277,7 @@ public class KartItems : MonoBehaviour
                         else
                         {
                             itemInstances[ID].transform.localPosition = new Vector3(-(kartDimensions.x / 2) - 4, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[ID].GetComponent<Rigidbody>().velocity = (-transform.right * shootAngle);
+                            itemInstances[ID].GetComponent<Rigidbody>().velocity = (-transform.right * shootSpeed);
                             //homing shell stuff for shells
                             itemInstances[ID].GetComponent<shell>().nextWaypoint = movement.nextWaypoint;
                             // A shell fired backward is aimed at the place ahead of this kart
@@ -295,7 +294,7 @@ public class KartItems : MonoBehaviour
                         else
                         {
                             itemInstances[ID].transform.localPosition = new Vector3(kartDimensions.x / 2 + 4, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[ID].GetComponent<Rigidbody>().velocity = (transform.right * (shootAngle / 2));
+                            itemInstances[ID].GetComponent<Rigidbody>().velocity = (transform.right * (shootSpeed / 2));
                         }
                     }
 
@@ -361,7 +360,7 @@ public class KartItems : MonoBehaviour
 
                     itemInstances[0].GetComponent<shell>().nextWaypoint = movement.nextWaypoint;
                     itemInstances[0].GetComponent<shell>().SetTarget(targetPlace);
-                    itemInstances[0].GetComponent<Rigidbody>().velocity = -transform.right * shootAngle;
+                    itemInstances[0].GetComponent<Rigidbody>().velocity = -transform.right * shootSpeed;
                     // The vertical component is zeroed so the homing shell starts level, even on a
                     // slope.
                     itemInstances[0].GetComponent<Rigidbody>().velocity = new Vector3(itemInstances[0].GetComponent<Rigidbody>().velocity.x, 0, itemInstances[0].GetComponent<Rigidbody>().velocity.z);
@@ -410,7 +409,7 @@ public class KartItems : MonoBehaviour
                     if (!itemEquipped)
                     {
                         itemInstances[0] = Instantiate(itemPrefabs[1], transform.position + new Vector3(0, 3, 0), transform.rotation);
-                        itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * (shootAngle / 1.2f));
+                        itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * (shootSpeed / 1.2f));
                         itemInstances[0].GetComponent<Rigidbody>().velocity = new Vector3(itemInstances[0].GetComponent<Rigidbody>().velocity.x, 0, itemInstances[0].GetComponent<Rigidbody>().velocity.z);
                         itemInstances[0].GetComponent<ItemRocket>().nextWaypoint = movement.nextWaypoint;
                         // The boo rocket follows waypoints starting from the kart's next waypoint.
@@ -429,7 +428,7 @@ public class KartItems : MonoBehaviour
                         itemInstances[0].GetComponent<shell>().type = shell.ShellTypes.Blue;
                         itemInstances[0].GetComponent<shell>().nextWaypoint = movement.nextWaypoint;
                         itemInstances[0].GetComponent<shell>().SetTarget(id);
-                        itemInstances[0].GetComponent<Rigidbody>().velocity = -transform.right * shootAngle;
+                        itemInstances[0].GetComponent<Rigidbody>().velocity = -transform.right * shootSpeed;
                         itemInstances[0].GetComponent<Rigidbody>().velocity = new Vector3(itemInstances[0].GetComponent<Rigidbody>().velocity.x, 0, itemInstances[0].GetComponent<Rigidbody>().velocity.z);
                         itemInstances[0].GetComponent<itemHolding>().owner = gameObject; //to count me for celebration
                     }
@@ -458,7 +457,7 @@ public class KartItems : MonoBehaviour
                         if (sameDirection)
                         {
                             itemInstances[0].transform.localPosition = new Vector3(-(kartDimensions.x / 2) - 4, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * shootAngle);
+                            itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * shootSpeed);
                             itemInstances[0].GetComponent<shell>().nextWaypoint = movement.nextWaypoint;
                             itemInstances[0].GetComponent<shell>().SetTarget(GetComponent<KartController>().place - 1);
                             itemInstances[0].GetComponent<shell>().trackDelay = 0.04f; //extra shrinking on unnatural trajectories
@@ -466,7 +465,7 @@ public class KartItems : MonoBehaviour
                         else
                         {
                             itemInstances[0].transform.localPosition = new Vector3(kartDimensions.x / 2 + 4, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[0].GetComponent<Rigidbody>().velocity = (transform.right * (shootAngle / 2));
+                            itemInstances[0].GetComponent<Rigidbody>().velocity = (transform.right * (shootSpeed / 2));
                         }
                         itemInstances[0].transform.parent = null;
                     }
@@ -503,8 +502,7 @@ public class KartItems : MonoBehaviour
         }
         if (itemButtonHold)
         {
-            byte myIt = myItem;
-            switch (myIt)
+            switch (myItem)
             {
                 case 13: //banana spawn front
                 case 14: //bomb spawn front
@@ -525,8 +523,7 @@ public class KartItems : MonoBehaviour
         if (itemButtonRelease)
         {
             bool setBack = false;
-            byte myIt = myItem;
-            switch (myIt)
+            switch (myItem)
             {
                 case 13: //banana spawn front
                 case 14: //bomb spawn front
@@ -555,7 +552,7 @@ public class KartItems : MonoBehaviour
                         else if (myItem == 5 || myItem == 9) //drops
                         {
                             itemInstances[0].transform.localPosition = new Vector3(-(kartDimensions.x / 2) - 2, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * shootAngle);
+                            itemInstances[0].GetComponent<Rigidbody>().velocity = (-transform.right * shootSpeed);
                             //homing shell stuff
                             itemInstances[0].GetComponent<shell>().nextWaypoint = movement.nextWaypoint;
                             // A dropped red shell homes on the place just ahead of this kart.
@@ -571,7 +568,7 @@ public class KartItems : MonoBehaviour
                         if (myItem == 5 || myItem == 9 ) //red shells. do some shooting.
                         {
                             itemInstances[0].transform.localPosition = new Vector3(kartDimensions.x / 2 + 2, -(kartDimensions.y * 0.05f), 0);
-                            itemInstances[0].GetComponent<Rigidbody>().velocity = (transform.right * (shootAngle / 2));
+                            itemInstances[0].GetComponent<Rigidbody>().velocity = (transform.right * (shootSpeed / 2));
                         }
                     }
 
@@ -808,11 +805,11 @@ public class KartItems : MonoBehaviour
                 {
                     // In Time Trials the item is chosen from the box position and the lap, not
                     // from Random. For example, a coordinate sum of 12.3 on lap 2 gives |24.6 %
-                    // 10| = 4.6, floor 4, which picks au[4] = 15.
+                    // 10| = 4.6, floor 4, which picks timeTrialItems[4] = 15.
                     float r = (col.transform.position.x + col.transform.position.y + col.transform.position.z) * kc.highestLap;
                     int idx = Mathf.FloorToInt(Mathf.Abs(r % 10));
-                    byte[] au = { 15, 15, 15, 15, 15, 17, 17, 18, 20, 20 };
-                    itemPreDet = au[idx];
+                    byte[] timeTrialItems = { 15, 15, 15, 15, 15, 17, 17, 18, 20, 20 };
+                    itemPreDet = timeTrialItems[idx];
                     itemTimer = itemDisplayTimer = 0.5f; // shorter animation
                 }
             }
