@@ -136,8 +136,8 @@ public class shell : MonoBehaviour {
 
 	void Update () {
 		trackDelay -= Time.deltaTime;
-		// type != 0 excludes green shells, which never track a target.
-		if(target != null && type != 0 && trackDelay <= 0.02f) 
+		// Green shells never track a target.
+		if(target != null && type != ShellTypes.Green && trackDelay <= 0.02f) 
 		{
 			// Blue shells pick up the target from 65 units and red from 50, but the line-of-sight
 			// cast below reaches only 45.
