@@ -268,11 +268,11 @@ public class TrackCameraBehavior : MonoBehaviour {
 
 
             // Sums placings of the first four racers, counting each AI as 4.
-            int scheisse = 0;
+            int placeSum = 0;
             for (int i = 0; i < 4; i++) {
                 if (!GameController.racer[i].isAI)
-                    scheisse += GameController.racer[i].lastRacePosition;
-                else scheisse += 4;
+                    placeSum += GameController.racer[i].lastRacePosition;
+                else placeSum += 4;
             }
 
             gameObject.GetComponent<AudioSource>().pitch = 1;
@@ -282,11 +282,11 @@ public class TrackCameraBehavior : MonoBehaviour {
                 gameObject.GetComponent<AudioSource>().Stop();
                 gameObject.GetComponent<AudioSource>().volume = 0.85f;
 
-                float oogaBooga = (float)scheisse/4;
+                float averagePlace = (float)placeSum/4;
 
                 // Win music when the average is at most two thirds of the total players, capped at
                 // 4, e.g. 6 players gives 4; Time Trials always wins.
-                if ((oogaBooga <= Mathf.Min(GameController.totalPlayers * 0.66666666667f, 4f)) || GameController.GameMode == GameController.GameModes.TimeTrials)
+                if ((averagePlace <= Mathf.Min(GameController.totalPlayers * 0.66666666667f, 4f)) || GameController.GameMode == GameController.GameModes.TimeTrials)
                     gameObject.GetComponent<AudioSource>().clip = raceFinishMusicWin;
                 else
                     gameObject.GetComponent<AudioSource>().clip = raceFinishMusicLoss;
