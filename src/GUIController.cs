@@ -554,7 +554,7 @@ public class GUIController : MonoBehaviour {
 		{
 			// True only on native builds. It picks the Quit button's colour scheme and the invalid
 			// sound below. Application.Quit runs either way.
-			bool webGLMenu = (!(Web || Application.isEditor));
+			bool nativeBuild = (!(Web || Application.isEditor));
 			
 			//Logo
 			GUI.DrawTexture (new Rect (w / 50, h / 35, 5 * h / 6, h / 3), gameLogo, ScaleMode.StretchToFill);
@@ -571,7 +571,7 @@ public class GUIController : MonoBehaviour {
 			DrawMenuButton (200, new Rect (w / 2 + 2 * w / 50, h / 24 * 15, 2 * w / 5, h / 10), 0, "VS Race", TextAnchor.MiddleRight, 0, false);
 			
 			DrawMenuButton (300, new Rect (w / 2 + 3 * w / 50, h / 24 * 18, w / 5 - w / 100, h / 10), 0, "Options", TextAnchor.MiddleRight, 0, false);
-			DrawMenuButton (301, new Rect (w / 2 + 3 * w / 50 + w / 5 + w / 100, h / 24 * 18, w / 5 - w / 100, h / 10), 0, "Quit", TextAnchor.MiddleRight, !webGLMenu ? 5 : 0, false);
+			DrawMenuButton (301, new Rect (w / 2 + 3 * w / 50 + w / 5 + w / 100, h / 24 * 18, w / 5 - w / 100, h / 10), 0, "Quit", TextAnchor.MiddleRight, !nativeBuild ? 5 : 0, false);
 
 			if (confirm)
 			{
@@ -637,7 +637,7 @@ public class GUIController : MonoBehaviour {
 				// animationTimer.
 				if (menu_IDHighlighted == 301)
 				{
-					if (!webGLMenu)
+					if (!nativeBuild)
 					{
                         sound.Invalid();
 					}
@@ -1291,7 +1291,7 @@ public class GUIController : MonoBehaviour {
 			
 			menu_optionsInRow = new byte[] {op, op, op, op, op, op, 1, 1};
 			
-			int overwriteObject = 0;
+			int sharedScheme = 0;
 			
 			// skippedScheme[k] is 1 when joystick k + 1 is missing, which greys out scheme k + 2.
 			int[] skippedScheme = new int[] {1, 1, 1, 1};//Skip over control schemes that are unavailable
@@ -1328,14 +1328,14 @@ public class GUIController : MonoBehaviour {
                     DrawMenuButton(500 + i, new Rect(w/25 + i*(6*w/25), h/4 + 6*(h/13), w/5, h/15), 6, LKInput.ControlSchemes[5].name,
                                    TextAnchor.UpperLeft, 4 + Mathf.Max(skippedScheme[3], unplayable), GameController.racer[curRacer].controlScheme == 5);
 
-                    // overwriteObject turns 1 when two active players share a scheme. That greys
+                    // sharedScheme turns 1 when two active players share a scheme. That greys
                     // out Next and blocks moving on.
                     for (int j = 0; j < 4; j++)
                     {
                         if (GameController.racer[curRacer].controlScheme == GameController.racer[Client.localPlayerIDs[j]].controlScheme && j != i &&
                             j < GameController.humanPlayers && i < GameController.humanPlayers)
                         {
-                            overwriteObject = 1;
+                            sharedScheme = 1;
                         }
                     }
                 }
@@ -1368,7 +1368,7 @@ public class GUIController : MonoBehaviour {
 			mainStyle.fontSize = h/30;
 
             DrawMenuButton(700, new Rect(w / 25 + 3 * (6 * w / 25), h / 4 + 8 * (h / 13), w / 5, h / 20), 0, "Back", TextAnchor.MiddleCenter, 1, false);
-            DrawMenuButton(600, new Rect(w / 25 + 3 * (6 * w / 25), h / 4 + 7 * (h / 13), w / 5, h / 16), 0, "Next", TextAnchor.MiddleCenter, 2 + overwriteObject * 3, false);
+            DrawMenuButton(600, new Rect(w / 25 + 3 * (6 * w / 25), h / 4 + 7 * (h / 13), w / 5, h / 16), 0, "Next", TextAnchor.MiddleCenter, 2 + sharedScheme * 3, false);
 
 			if (confirm)
 			{
@@ -1422,7 +1422,7 @@ public class GUIController : MonoBehaviour {
 				}
 				
 				//Go to next menu
-				if(menu_IDHighlighted == 600 && overwriteObject == 0)
+				if(menu_IDHighlighted == 600 && sharedScheme == 0)
 				{
                     sound.Confirm();
 					GameController.GUIMode = GameController.GUIModes.CharacterSelect;
@@ -1589,11 +1589,11 @@ public class GUIController : MonoBehaviour {
 				}
 			}
 
-			bool itemSelect = false;
+			bool backToControlSetup = false;
 			bool finished = true;
 			for (int i = 0; i < GameController.humanPlayers; i++)
 			{
-				if (pStage[i] == 255) { itemSelect = true; }
+				if (pStage[i] == 255) { backToControlSetup = true; }
 				if (pStage[i] != 3) { finished = false; }
 			}
 
@@ -1652,7 +1652,7 @@ public class GUIController : MonoBehaviour {
 			
 			// A player backing out of stage 0 (which wraps to 255) sends everyone back to control
 			// setup, with the cursor on Next (row 6, column 1).
-			if (itemSelect && !confirm && !back)
+			if (backToControlSetup && !confirm && !back)
 			{
 				menu_rowHighlighted = 6;
 				menu_optionHighlighted = 1;
@@ -2370,8 +2370,7 @@ public class GUIController : MonoBehaviour {
 				mainStyle.font = font[1];
 				mainStyle.fontSize =  h / 22;
 				mainStyle.alignment = TextAnchor.MiddleRight;
-				string tempName = GameController.GetClassName ();
-				GUI.Label (new Rect (w * 0.9f, h * 0.835f, w * 0.05f, h * 0.04f), tempName, mainStyle);
+				GUI.Label (new Rect (w * 0.9f, h * 0.835f, w * 0.05f, h * 0.04f), GameController.GetClassName (), mainStyle);
 			}
 			
 			if(!GameController.changingScenes)
@@ -3425,7 +3424,7 @@ public class GUIController : MonoBehaviour {
 		{
 			if(drawLaps && GameController.GameMode != GameController.GameModes.TimeTrials)
 			{
-				string speedMail = !metric ? "mph" : "km/h";
+				string speedUnit = !metric ? "mph" : "km/h";
 				float kmph;
 			    Vector3 inputVelocity;
 			    inputVelocity = racer.car.GetComponent<Rigidbody> ().velocity;
@@ -3438,7 +3437,7 @@ public class GUIController : MonoBehaviour {
                     mainStyle.font = font[0];
                     mainStyle.fontSize = scaleSizeY / 4;
                     GUI.Label(new Rect(drawPositionX + scaleSize * 0.5f, drawPositionY + scaleSizeY * 0.6f, scaleSizeY * 0.1f, scaleSizeY * 0.3f),
-                              speedMail, mainStyle);
+                              speedUnit, mainStyle);
                     mainStyle.font = font[1];
                     mainStyle.fontSize = (int)(scaleSizeY * 0.9f);
                     GUI.Label(new Rect(drawPositionX + scaleSize * 0.5f + scaleSizeY * 0.68f, drawPositionY + scaleSizeY * 0.1f, scaleSizeY * 0.6f, scaleSizeY * 0.8f),
@@ -3449,7 +3448,7 @@ public class GUIController : MonoBehaviour {
 				    mainStyle.font = font[0];
 				    mainStyle.fontSize = scaleSizeY / 4;
 				    GUI.Label (new Rect (drawPositionX + scaleSize * 0.75f, drawPositionY + scaleSizeY * 0.6f, scaleSizeY * 0.1f, scaleSizeY * 0.3f),
-				           speedMail, mainStyle);
+				           speedUnit, mainStyle);
 				    mainStyle.font = font[1];
 				    mainStyle.fontSize = (int)(scaleSizeY * 0.9f);
 				    GUI.Label (new Rect (drawPositionX + scaleSize * 0.75f + scaleSizeY * 0.68f, drawPositionY + scaleSizeY * 0.1f, scaleSizeY * 0.6f, scaleSizeY * 0.8f),
