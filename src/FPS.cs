@@ -23,7 +23,7 @@ public class FPS : MonoBehaviour
         // over and a long stall catches up in a single frame.
         while (interval <= 0) {
             // New fps = total number of frames over the last interval / total amount of time for that interval
-            if (frames > 0) fps = (float)frames / timetorender;
+            if (frames > 0) fps = frames / timetorender;
             // One more interval has passed
             interval++;
             // Reset the amount of time rendering
@@ -45,7 +45,7 @@ public class FPS : MonoBehaviour
 
             // At relativeposition 0 the label sits one sixth of the screen height past the right
             // edge; at 1 it sits a sixth of the height in from it.
-            GUIC.DrawMenuButton(-1, new Rect(width + height / 6 - (height / 6) * relativeposition*2f, (float)(height / 100), (float)(height / 6), (float)(height / 32)), 0, "FPS "+fps.ToString ("F1"), (TextAnchor.MiddleLeft), 0, false);
+            GUIC.DrawMenuButton(-1, new Rect(width + height / 6 - (height / 6) * relativeposition*2f, height / 100, height / 6, height / 32), 0, "FPS "+fps.ToString ("F1"), (TextAnchor.MiddleLeft), 0, false);
 		}
     }
 }
