@@ -230,12 +230,12 @@ public class KartMovement : MonoBehaviour
             // Steering signal: with the target direction d clamped to length 1, |d+forward| -
             // |d-forward| is positive when the target is ahead. It is scaled by 0.9 and clamped to
             // -1..1.
-            Vector3 a1 = Vector3.ClampMagnitude(headingTo - transform.position, 1) + transform.forward;
-            float a = a1.magnitude;
-            Vector3 b1 = Vector3.ClampMagnitude(headingTo - transform.position, 1) - transform.forward;
-            float b = (a - b1.magnitude) * 0.9f;
+            Vector3 targetPlusForward = Vector3.ClampMagnitude(headingTo - transform.position, 1) + transform.forward;
+            float plusLength = targetPlusForward.magnitude;
+            Vector3 targetMinusForward = Vector3.ClampMagnitude(headingTo - transform.position, 1) - transform.forward;
+            float steerSignal = (plusLength - targetMinusForward.magnitude) * 0.9f;
 
-            steeringGoal = Mathf.Min(1, Mathf.Max(-1, b));
+            steeringGoal = Mathf.Min(1, Mathf.Max(-1, steerSignal));
 
             jumpButton = false;
 
@@ -291,7 +291,7 @@ public class KartMovement : MonoBehaviour
             // AI drifts inside a drift zone when the target angle is wide enough for the
             // difficulty and speed is at least 80% of max, or keeps drifting until driftScore
             // reaches 1.2 in a zone or 0.6 outside one. Wall avoidance always cancels it.
-            if ((((Mathf.Abs(b) >= 0.1f && GameController.cpuDifficulty >= 2) || (Mathf.Abs(b) >= 0.25f && GameController.cpuDifficulty >= 1)) && (Mathf.Abs(b) <= 1.25f && horizVelocity / nominalMaxSpeed >= 0.8f && AIinzoneA)) ||
+            if ((((Mathf.Abs(steerSignal) >= 0.1f && GameController.cpuDifficulty >= 2) || (Mathf.Abs(steerSignal) >= 0.25f && GameController.cpuDifficulty >= 1)) && (Mathf.Abs(steerSignal) <= 1.25f && horizVelocity / nominalMaxSpeed >= 0.8f && AIinzoneA)) ||
                 (drifting && (driftScore <= 1.2f && AIinzoneA || driftScore <= 0.6f && !AIinzoneA))
                  && !outsideResponding)
             {
@@ -302,7 +302,7 @@ public class KartMovement : MonoBehaviour
                     if (AIdriftTight)
                         steeringGoal = zoneDriftDir;
                     else
-                        steeringGoal = Mathf.Sign(b);
+                        steeringGoal = Mathf.Sign(steerSignal);
                 }
                 jumpButton = true;
             }
