@@ -208,12 +208,12 @@ public class TrackCameraBehavior : MonoBehaviour {
             if ( CrappyAwfulMode.Engaged ) {
                 // Frame count modulo 10 gives one mass for all karts: 0 → 0.1, 8 → 4, 9 → 16,
                 // otherwise 1.
-                int temp = Time.frameCount % 10;
+                int massRoll = Time.frameCount % 10;
                 GameObject[] karts = GameObject.FindGameObjectsWithTag("Kart");
                 for ( int i = 0; i < karts.Length; i++ ) {
-                    if (temp == 0) karts[i].GetComponent<Rigidbody>().mass = 0.1f;
-                    else if (temp == 8) karts[i].GetComponent<Rigidbody>().mass = 4.0f;
-                    else if (temp == 9) karts[i].GetComponent<Rigidbody>().mass = 16.0f;
+                    if (massRoll == 0) karts[i].GetComponent<Rigidbody>().mass = 0.1f;
+                    else if (massRoll == 8) karts[i].GetComponent<Rigidbody>().mass = 4.0f;
+                    else if (massRoll == 9) karts[i].GetComponent<Rigidbody>().mass = 16.0f;
                     else karts[i].GetComponent<Rigidbody>().mass = 1f;
 
                 }
