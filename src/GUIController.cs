@@ -1849,8 +1849,8 @@ public class GUIController : MonoBehaviour {
 				}
 				if(ID == 3)
 				{
-					// Race options allow a LevelLength byte up to 5. Cup select below stops at 4.
-					if((byte)GameController.LevelLength < 5)
+					// Race options go up to Random. Cup select below stops at Marathon.
+					if(GameController.LevelLength < GameController.LevelLengths.Random)
 					{
 						GameController.LevelLength = (GameController.LevelLengths)(byte)((byte)GameController.LevelLength + 1);
 					}
@@ -2270,7 +2270,7 @@ public class GUIController : MonoBehaviour {
 				}
 				if(ID == 3)
 				{
-					if((byte)GameController.LevelLength < 4)
+					if(GameController.LevelLength < GameController.LevelLengths.Marathon)
 					{
 						GameController.LevelLength = (GameController.LevelLengths)(byte)((byte)GameController.LevelLength + 1);
 					}
